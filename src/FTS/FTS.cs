@@ -194,7 +194,7 @@ public class FTS : PhysicsGame
     /// </summary>
     private void TarkistaOsuma(PhysicsObject shape)
     {
-        if (_maaliAlue.IsInside(shape.Position)) {
+        if (!shape.IsDestroyed && _maaliAlue.IsInside(shape.Position)) {
             // Nuoli oli maaliviivalla
             _pisteet += 10;
             _osumat++;

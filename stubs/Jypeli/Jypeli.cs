@@ -122,7 +122,7 @@ public class GameObject
     public Image Image { get; set; }
     public bool IsVisible { get; set; } = true;
     public object Tag { get; set; }
-    internal bool IsDestroyed { get; private set; }
+    public bool IsDestroyed { get; private set; }
 
     public bool IsInside(Vector piste) => Math.Abs(piste.X - Position.X) <= Width / 2 && Math.Abs(piste.Y - Position.Y) <= Height / 2;
 

@@ -116,8 +116,8 @@ public class GameObject
     }
 
     public Vector Position { get; set; }
-    public double Width { get; set; }
-    public double Height { get; set; }
+    public double Width { get; }
+    public double Height { get; }
     public Color Color { get; set; }
     public Image Image { get; set; }
     public bool IsVisible { get; set; } = true;

@@ -223,9 +223,10 @@ public class Camera
 
 public class Keyboard
 {
-    readonly List<(Key Nappain, ButtonState Tila, Action Kasittelija)> _kuuntelijat = new();
+    // Tilaa ei pidetä: korvikkeessa painallus on ainoa tila.
+    readonly List<(Key Nappain, Action Kasittelija)> _kuuntelijat = new();
 
-    public void Listen(Key nappain, ButtonState tila, Action kasittelija, string ohje) => _kuuntelijat.Add((nappain, tila, kasittelija));
+    public void Listen(Key nappain, ButtonState tila, Action kasittelija, string ohje) => _kuuntelijat.Add((nappain, kasittelija));
 
     /// <summary>
     /// Painaa näppäintä: kutsuu sen kuuntelijat.
@@ -233,7 +234,7 @@ public class Keyboard
     public void Press(Key nappain)
     {
         foreach (var kuuntelija in _kuuntelijat.ToArray())
-            if (kuuntelija.Nappain == nappain && kuuntelija.Tila == ButtonState.Pressed) kuuntelija.Kasittelija();
+            if (kuuntelija.Nappain == nappain) kuuntelija.Kasittelija();
     }
 
     internal void Clear() => _kuuntelijat.Clear();

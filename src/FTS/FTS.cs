@@ -185,7 +185,7 @@ public class FTS : PhysicsGame
         Add(shape);
 
         // Lisätään nuolinäppäimille tapahtumia
-        Keyboard.Listen(nuolipainike, ButtonState.Pressed, delegate { TarkistaOsuma(shape); }, "Tarkista osuma");
+        Keyboard.Listen(nuolipainike, ButtonState.Pressed, delegate { if (!shape.IsDestroyed) TarkistaOsuma(shape); }, "Tarkista osuma");
 
     }
 
@@ -194,7 +194,7 @@ public class FTS : PhysicsGame
     /// </summary>
     private void TarkistaOsuma(PhysicsObject shape)
     {
-        if (!shape.IsDestroyed && _maaliAlue.IsInside(shape.Position)) {
+        if (_maaliAlue.IsInside(shape.Position)) {
             // Nuoli oli maaliviivalla
             _pisteet += 10;
             _osumat++;

@@ -52,14 +52,14 @@ public class PeliTestit
     {
         Aja(6.5);
         PhysicsObject[] nuolet = Nuolet();
-        // Toinen kierros: poistettu nuoli ei enää anna pisteitä.
+        // Toinen kierros: poistettu nuoli ei enää anna pisteitä eikä hutia.
         for (int kierros = 0; kierros < 2; kierros++)
             foreach (Key nappain in new[] { Key.Up, Key.Down, Key.Left, Key.Right }) _peli.Keyboard.Press(nappain);
         Aja(0.5);
         Assert.Equal(new[] { "Pisteet: 10" }, _peli.MessageDisplay.Messages);
         Assert.DoesNotContain(nuolet.MinBy(olio => olio.Position.Y), _peli.Objects);
         Aja(123);
-        Assert.Equal($"Peli Päättyi\nPisteesi: 10\nTarkkuus: {1.0 / (2 * nuolet.Length) * 100}%", Tulos());
+        Assert.Equal($"Peli Päättyi\nPisteesi: 10\nTarkkuus: {1.0 / (2 * nuolet.Length - 1) * 100}%", Tulos());
     }
 
     [Fact]

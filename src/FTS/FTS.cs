@@ -61,8 +61,7 @@ public class FTS : PhysicsGame
         Level.CreateBorders();
         Level.Background.Color = Color.Black;
         Camera.ZoomToLevel(-400.0);
-        Image peliAlue = Game.LoadImage("pelintausta");
-        Level.Background.Image = peliAlue;
+        Level.Background.Image = Game.LoadImage("pelintausta");
         Level.Background.FitToLevel();
 
         // Luodaan lattia

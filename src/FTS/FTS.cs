@@ -178,8 +178,8 @@ public class FTS : PhysicsGame
 
         shape.Position = new Vector(RandomGen.NextDouble(-200, 200), Level.Top);
 
-        double speed = (Level.Top - _maaliAlue.Position.Y) / 100;
-        shape.Velocity = new Vector(0, -((Level.Top - _maaliAlue.Position.Y) / speed));
+        double putoamisAika = (Level.Top - _maaliAlue.Position.Y) / 100;
+        shape.Velocity = new Vector(0, -((Level.Top - _maaliAlue.Position.Y) / putoamisAika));
 
         Add(shape);
 
